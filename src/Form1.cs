@@ -12,7 +12,6 @@ using InTheHand.Net;
 using InTheHand.Net.Sockets;
 using InTheHand.Net.Bluetooth;
 using InTheHand.Net.Ports;
-using OpenNETCF.Threading;
 
 namespace btWatch
 {

@@ -122,7 +122,7 @@ namespace btWatch
       private string bmpToHex(string path)
       {
 
-          string filePath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase).Replace("file:\\\\", "") + "\\" + path;
+          string filePath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\" + path;
           FileStream fs = File.OpenRead(filePath);
           byte[] buf = new byte[38];
 
@@ -545,7 +545,7 @@ namespace btWatch
           SmsMessage message = (SmsMessage)e.Message;
           if (connectionEstablished)
           {
-              if ((int)HKLM.OpenSubKey("\\SOFTWARE\\btWatch\\Device").GetValue("EnableSMS") == 1)
+              if ((int)HKLM.OpenSubKey("SOFTWARE\\btWatch\\Device").GetValue("EnableSMS") == 1)
               {
                   if (debug) Welcome.Text += "Sending Message Notification\r\n";
                   for (int i = 0; i < 2; i++)
@@ -610,9 +610,9 @@ namespace btWatch
       {
           if (connectionEstablished)
           {
-              if ((int)HKLM.OpenSubKey("\\SOFTWARE\\btWatch\\Device").GetValue("EnableCID") == 1)
+              if ((int)HKLM.OpenSubKey("SOFTWARE\\btWatch\\Device").GetValue("EnableCID") == 1)
               {
-                  int rings = (int)HKLM.OpenSubKey("\\SOFTWARE\\btWatch\\Device").GetValue("Rings") + 1;
+                  int rings = (int)HKLM.OpenSubKey("SOFTWARE\\btWatch\\Device").GetValue("Rings") + 1;
                   if (rings == 5) rings = 100;
 
                   client.Client.Send(StringToByte("\r\n+CIEV: 2,1\r\n"));
@@ -630,7 +630,7 @@ namespace btWatch
                       string name = SystemState.PhoneIncomingCallerName;
                       DateTime start = DateTime.Now;
                       if (debug) Welcome.Text += "Incoming call: " + num + " " + name + "\r\n";
-                      if (i < rings && (int)HKLM.OpenSubKey("\\SOFTWARE\\btWatch\\Device").GetValue("EnableVibration") == 1)
+                      if (i < rings && (int)HKLM.OpenSubKey("SOFTWARE\\btWatch\\Device").GetValue("EnableVibration") == 1)
                       {
                           client.Client.Send(StringToByte("\r\nRING\r\n"));
                           if (debug) Welcome.Text += "RING\r\n";
@@ -685,7 +685,7 @@ namespace btWatch
       {
           if (connectionEstablished)
           {
-              if ((int)HKLM.OpenSubKey("\\SOFTWARE\\btWatch\\Device").GetValue("EnableSMS") == 1 &&
+              if ((int)HKLM.OpenSubKey("SOFTWARE\\btWatch\\Device").GetValue("EnableSMS") == 1 &&
                   unreadSMS < (int)incomingSMS.CurrentValue)
               {
                   if (debug) Welcome.Text += "Sending Message Notification\r\n";
@@ -728,9 +728,9 @@ namespace btWatch
 
           if (connectionEstablished)
           {
-              int nAccount = (int)HKLM.OpenSubKey("\\SOFTWARE\\btWatch\\Device").GetValue("EmailAccount");
+              int nAccount = (int)HKLM.OpenSubKey("SOFTWARE\\btWatch\\Device").GetValue("EmailAccount");
 
-              if ((int)HKLM.OpenSubKey("\\SOFTWARE\\btWatch\\Device").GetValue("EnableEmail") == 1 &&
+              if ((int)HKLM.OpenSubKey("SOFTWARE\\btWatch\\Device").GetValue("EnableEmail") == 1 &&
                   unreadEmail < (int)mapiSession.MesssageStores[nAccount].ReceiveFolder.NumSubItems)
               {
                   if (debug) Welcome.Text += "Sending Message Notification\r\n";
@@ -755,7 +755,7 @@ namespace btWatch
                       {
                           HKLM.OpenSubKey("SOFTWARE\\btWatch\\Device", true).SetValue("EmailAccount", 0, RegistryValueKind.DWord);
                       }
-                      nAcc = (int)HKLM.OpenSubKey("\\SOFTWARE\\btWatch\\Device").GetValue("EmailAccount");
+                      nAcc = (int)HKLM.OpenSubKey("SOFTWARE\\btWatch\\Device").GetValue("EmailAccount");
                       if (nAcc < messsageStores.Length)
                       {
                           IMAPIFolder receiveFolder = messsageStores[nAcc].ReceiveFolder;
@@ -1496,11 +1496,11 @@ namespace btWatch
 
       
 
-         string filePath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase).Replace("file:\\\\", "") + "\\Resources\\Fonts\\Font1\\";
+         string filePath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\Resources\\Fonts\\Font1\\";
 
          loadFontTable(filePath);
 
-         int nAccount = (int)HKLM.OpenSubKey("\\SOFTWARE\\btWatch\\Device").GetValue("EmailAccount");
+         int nAccount = (int)HKLM.OpenSubKey("SOFTWARE\\btWatch\\Device").GetValue("EmailAccount");
 
          unreadEmail = (int)mapiSession.MesssageStores[nAccount].ReceiveFolder.NumSubItems;
 
@@ -1513,7 +1513,7 @@ namespace btWatch
 
       private void TestSMS_Click(object sender, EventArgs e)
       {
-          if ((int)HKLM.OpenSubKey("\\SOFTWARE\\btWatch\\Device").GetValue("EnableSMS") == 1)
+          if ((int)HKLM.OpenSubKey("SOFTWARE\\btWatch\\Device").GetValue("EnableSMS") == 1)
           {
               Welcome.Text += "Sending Message Notification\r\n";
               for (int i = 0; i < 2; i++)
@@ -1542,7 +1542,7 @@ namespace btWatch
 
       private void TestCall_Click(object sender, EventArgs e)
       {
-          if ((int)HKLM.OpenSubKey("\\SOFTWARE\\btWatch\\Device").GetValue("EnableCID") == 1)
+          if ((int)HKLM.OpenSubKey("SOFTWARE\\btWatch\\Device").GetValue("EnableCID") == 1)
           {
               if (debug) Welcome.Text += "Sending Test Call\r\n";
               client.Client.Send(StringToByte("\r\n+CIEV: 2,1\r\n"));
@@ -1877,7 +1877,7 @@ namespace btWatch
                   case 'Z': img = "ZZ"; break;
                   default: img = c.ToString(); break;
               }
-              string filePath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase).Replace("file:\\\\", "") + "\\Resources\\Fonts\\Font1\\";
+              string filePath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\Resources\\Fonts\\Font1\\";
               string filename = filePath + img + ".bmp";
 
               FileStream fs = File.OpenRead(filename);
@@ -2755,7 +2755,7 @@ namespace btWatch
           foreach (string file in filePaths)
           {
               string tmpFile = file;
-              string fileEx = tmpFile.Substring(path.Length);
+              string fileEx = Path.GetFileName(tmpFile);
               string fileName = fileEx.Substring(0, fileEx.IndexOf('.'));
               string img = "";
               switch (fileName)
