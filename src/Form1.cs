@@ -88,7 +88,8 @@ namespace btWatch
                     }
 
                     int count = client.Client.Receive(buf);
-                    this.Invoke(new ThreadStart(delegate() { output2.Text += ByteToString(buf) + "\r\n"; }));
+                    string line = ByteToString(buf);
+                    this.BeginInvoke(new ThreadStart(delegate() { output2.Text += line + "\r\n"; }));
 
                     DateTime d;
                     d = DateTime.Now;
@@ -617,9 +618,12 @@ namespace btWatch
             sms.Enabled = true;
             Cursor.Current = System.Windows.Forms.Cursors.Default;
             outofrange = false;
-            // These threads are created but never started here.
+            // The monitor answers the watch from here on; LookForDisconnect is created but not
+            // started, since it would read the same connection.
             Thread t = new Thread(new ThreadStart(delegate() { LookForDisconnect(client); }));
             Thread t2 = new Thread(new ThreadStart(monitor));
+            t2.IsBackground = true;
+            t2.Start();
 
         }
 
@@ -751,6 +755,7 @@ namespace btWatch
 
         private void menuItem4_Click(object sender, EventArgs e)
         {
+            ListenForDevice(1);
         }
 
         /// <summary>
@@ -864,8 +869,7 @@ namespace btWatch
                         int end = start + 6;
                         int b = start;
 
-                        // hangup only changes inside the drain loop above, so during this wait it
-                        // does not become true.
+                        // The monitor sets hangup when the watch sends AT+CHUP during this wait.
                         while (b < end && !hangup)
                         {
                             d = DateTime.Now;

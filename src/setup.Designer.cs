@@ -162,11 +162,13 @@ namespace btWatch
             // 
             this.PhoneStatus.Enabled = false;
             this.PhoneStatus.Text = "Status";
+            this.PhoneStatus.Click += new System.EventHandler(this.PhoneStatus_Click);
             // 
             // Heart
             // 
             this.Heart.Enabled = false;
             this.Heart.Text = "Heart Beat EKG";
+            this.Heart.Click += new System.EventHandler(this.EKG_Click);
             // 
             // FontTest
             // 

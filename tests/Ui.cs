@@ -28,6 +28,9 @@ namespace btWatch.Tests
             Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(Path.GetTempPath(), "btwatch-test-registry"));
             Environment.SetEnvironmentVariable("BTWATCH_PHONE", Phone);
             Environment.SetEnvironmentVariable("BTWATCH_PORT", "15150");
+            // the media player stand-in, as the README's start puts it on PATH
+            string stubs = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../stubs/bin"));
+            Environment.SetEnvironmentVariable("PATH", stubs + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH"));
         }
 
         /// <summary>An empty phone (one mail account) and registry store.</summary>
@@ -85,18 +88,21 @@ namespace btWatch.Tests
         /// <summary>Runs f on the window's thread and waits for it.</summary>
         public T On<T>(Func<T> f)
         {
-            return (T)Form.Invoke(f);
+            IAsyncResult done = Form.BeginInvoke(f);
+            Assert.True(done.AsyncWaitHandle.WaitOne(60000), "the window is busy");
+            return (T)Form.EndInvoke(done);
         }
 
         public void On(Action a)
         {
-            Form.Invoke(a);
+            On(() => { a(); return 0; });
         }
 
         /// <summary>Clicks a menu item or control as a user does, without waiting for its handler.</summary>
         public void Click(string name)
         {
             object item = Field(name);
+            Assert.True(On(() => item is MenuItem ? ((MenuItem)item).Enabled : ((Control)item).Enabled), name + " is disabled");
             Form.BeginInvoke(new MethodInvoker(delegate()
             {
                 if (item is MenuItem) ((MenuItem)item).PerformClick();
@@ -123,6 +129,7 @@ namespace btWatch.Tests
 
         public void Dispose()
         {
+            if (Form is Form1) ((Form1)Form).closethreads = true;
             if (Thread.IsAlive)
             {
                 Form.BeginInvoke(new MethodInvoker(Form.Close));
