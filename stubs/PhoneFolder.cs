@@ -25,9 +25,14 @@ namespace StandIn
             string file = Path.Combine(Root, name);
             if (File.Exists(file))
             {
-                foreach (string line in File.ReadAllLines(file))
+                // shared, so that a file being written meanwhile (a user's edit) is not refused
+                using (StreamReader reader = new StreamReader(new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite | FileShare.Delete)))
                 {
-                    if (line.Trim() != "" && !line.StartsWith("#")) lines.Add(line);
+                    string line;
+                    while ((line = reader.ReadLine()) != null)
+                    {
+                        if (line.Trim() != "" && !line.StartsWith("#")) lines.Add(line);
+                    }
                 }
             }
             return lines.ToArray();

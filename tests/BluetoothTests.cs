@@ -40,7 +40,7 @@ namespace btWatch.Tests
             return watch;
         }
 
-        [Fact(Skip = "passes alone; times out when run after Form1Tests in one run (issue 3)")]
+        [Fact]
         public void AddWatchPairsOnlyWithTheDevicesPin()
         {
             Ui.Reset();
@@ -83,7 +83,7 @@ namespace btWatch.Tests
             }
         }
 
-        [Fact(Skip = "passes alone; times out when run after Form1Tests in one run (issue 3)")]
+        [Fact]
         public void ConnectServesOnlyTheStoredWatchAndWaitsForItAgainWhenLost()
         {
             Ui.Reset();
@@ -106,12 +106,12 @@ namespace btWatch.Tests
                 Assert.Equal(new List<string> { "+CSIL: 0", "OK" }, watch.Until("OK"));
 
                 watch.Close();
-                ui.WaitFor(() => shown.Contains("Connection Lost! Waiting for reconnect.\r\n"));
                 Served(ui);
+                Assert.Contains("Connection Lost! Waiting for reconnect.\r\n", shown);
             }
         }
 
-        [Fact(Skip = "passes alone; times out when run after Form1Tests in one run (issue 3)")]
+        [Fact]
         public void TestSendSmsPulsesTheMessageIndicatorTwice()
         {
             Watch watch;
@@ -122,7 +122,7 @@ namespace btWatch.Tests
             }
         }
 
-        [Fact(Skip = "passes alone; times out when run after Form1Tests in one run (issue 3)")]
+        [Fact]
         public void TestSendCallRingsUntilTheWatchHangsUp()
         {
             Watch watch;
@@ -139,7 +139,7 @@ namespace btWatch.Tests
             }
         }
 
-        [Fact(Skip = "passes alone; times out when run after Form1Tests in one run (issue 3)")]
+        [Fact]
         public void TestStatusAndScrollingShowsCountsThenScrolls()
         {
             Watch watch;
@@ -152,7 +152,7 @@ namespace btWatch.Tests
             }
         }
 
-        [Fact(Skip = "passes alone; times out when run after Form1Tests in one run (issue 3)")]
+        [Fact]
         public void TestHeartBeatEkgShowsTheFrames()
         {
             Watch watch;
@@ -166,7 +166,7 @@ namespace btWatch.Tests
             }
         }
 
-        [Fact(Skip = "passes alone; times out when run after Form1Tests in one run (issue 3)")]
+        [Fact]
         public void TestFontShowsThreeScreensOfGlyphs()
         {
             Watch watch;
@@ -182,7 +182,7 @@ namespace btWatch.Tests
             }
         }
 
-        [Fact(Skip = "passes alone; times out when run after Form1Tests in one run (issue 3)")]
+        [Fact]
         public void MonitorConnectionEchoesIncomingCommandsWhileChecked()
         {
             Watch watch;
@@ -196,7 +196,7 @@ namespace btWatch.Tests
             }
         }
 
-        [Fact(Skip = "passes alone; times out when run after Form1Tests in one run (issue 3)")]
+        [Fact]
         public void TestMenuShowsTheFourMenuBitmaps()
         {
             Watch watch;

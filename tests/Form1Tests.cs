@@ -40,7 +40,7 @@ namespace btWatch.Tests
             return ui;
         }
 
-        [Fact(Skip = "passes alone; times out after other connecting tests in one run (issue 3)")]
+        [Fact]
         public void DiscoverListsTheDevicesAndConnectPairsThenServesTheWatch()
         {
             using (Ui ui = Discovered())
@@ -55,7 +55,7 @@ namespace btWatch.Tests
             }
         }
 
-        [Fact(Skip = "passes alone; times out after other connecting tests in one run (issue 3)")]
+        [Fact]
         public void ListenServesTheStoredWatchAndSendCallRingsUntilItHangsUp()
         {
             Watch watch;
@@ -68,7 +68,7 @@ namespace btWatch.Tests
             }
         }
 
-        [Fact(Skip = "passes alone; times out after other connecting tests in one run (issue 3)")]
+        [Fact]
         public void AlreadyPairedWatchIsServedAndSendSmsPulsesTheIndicatorTwice()
         {
             using (Ui ui = Discovered())

@@ -129,12 +129,27 @@ namespace btWatch.Tests
 
         public void Dispose()
         {
+            // the monitors stop as Exit stops them
             if (Form is Form1) ((Form1)Form).closethreads = true;
+            else
+            {
+                typeof(setup).GetField("closethreads", Any).SetValue(null, true);
+                Watch.StopMonitor();
+            }
             if (Thread.IsAlive)
             {
                 Form.BeginInvoke(new MethodInvoker(Form.Close));
-                Thread.Join(20000);
+                if (!Thread.Join(5000))
+                {
+                    // still listening for a watch (the accept blocks the window's thread): end the
+                    // thread and close its listener, which would otherwise take the next test's watch
+                    Thread.Abort();
+                    Thread.Join(5000);
+                    GC.Collect();
+                    GC.WaitForPendingFinalizers();
+                }
             }
+            Watch.CloseAll();
         }
     }
 }

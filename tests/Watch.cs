@@ -8,7 +8,7 @@ namespace btWatch.Tests
 {
     /// <summary>
     /// The watch's side of the link, as the watch stand-in speaks it: its address first, then
-    /// AT commands ending in CR. Links stay open to the end of the run unless a test closes one,
+    /// AT commands ending in CR. Links stay open to the end of the test unless it closes one,
     /// since the program's monitor waits on them.
     /// </summary>
     public class Watch
@@ -82,6 +82,13 @@ namespace btWatch.Tests
             return lines;
         }
 
+        /// <summary>The first line that starts with the prefix.</summary>
+        public string Next(string prefix, int seconds = 20)
+        {
+            List<string> lines = Until(prefix, seconds);
+            return lines[lines.Count - 1];
+        }
+
         /// <summary>Sends the setup commands, each after the reply to the last; gives the replies.</summary>
         public List<string> Setup(int answered)
         {
@@ -97,6 +104,40 @@ namespace btWatch.Tests
         public void Close()
         {
             Link.Close();
+        }
+
+        /// <summary>
+        /// setup's monitor, once told to stop, ends at its next command: the last watch sends one
+        /// and waits for the reply.
+        /// </summary>
+        public static void StopMonitor()
+        {
+            if (open.Count == 0) return;
+            Socket link = open[open.Count - 1];
+            string reply = "";
+            DateTime end = DateTime.Now.AddSeconds(10);
+            try
+            {
+                link.Send(Encoding.ASCII.GetBytes("AT+CSIL?\r"));
+                byte[] buf = new byte[65536];
+                while (!reply.Contains("+CSIL: 0\r\n\r\nOK\r\n") && DateTime.Now < end)
+                {
+                    if (!link.Poll(100000, SelectMode.SelectRead)) continue;
+                    int n = link.Receive(buf);
+                    if (n == 0) break;
+                    reply += Encoding.ASCII.GetString(buf, 0, n);
+                    if (reply.Length > 20) reply = reply.Substring(reply.Length - 20);
+                }
+            }
+            catch (SocketException)
+            {
+            }
+        }
+
+        public static void CloseAll()
+        {
+            foreach (Socket link in open) link.Close();
+            open.Clear();
         }
     }
 }
