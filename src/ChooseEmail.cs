@@ -85,7 +85,7 @@ namespace btWatch
             // 
             this.CancelEmail.Location = new System.Drawing.Point(7, 213);
             this.CancelEmail.Name = "CancelEmail";
-            this.CancelEmail.Size = new System.Drawing.Size(72, 20);
+            this.CancelEmail.Size = new System.Drawing.Size(72, 22);
             this.CancelEmail.TabIndex = 2;
             this.CancelEmail.Text = "Cancel";
             this.CancelEmail.Click += new System.EventHandler(this.CancelEmail_Click);
@@ -94,7 +94,7 @@ namespace btWatch
             // 
             this.SaveEmail.Location = new System.Drawing.Point(161, 213);
             this.SaveEmail.Name = "SaveEmail";
-            this.SaveEmail.Size = new System.Drawing.Size(72, 20);
+            this.SaveEmail.Size = new System.Drawing.Size(72, 22);
             this.SaveEmail.TabIndex = 3;
             this.SaveEmail.Text = "Save";
             this.SaveEmail.Click += new System.EventHandler(this.SaveEmail_Click);
