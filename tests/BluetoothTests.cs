@@ -7,7 +7,7 @@ namespace btWatch.Tests
 {
     public class BluetoothTests
     {
-        public static void StoreWatch()
+        internal static void StoreWatch()
         {
             Ui.Device.SetValue("ExistingDev", 1);
             Ui.Device.SetValue("Name", "MBW-150");
