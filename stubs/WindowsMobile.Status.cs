@@ -4,6 +4,7 @@
 // Changed there, as the phone raises it on the UI thread.
 using System;
 using System.Windows.Forms;
+using MAPIdotnet;
 using Microsoft.WindowsMobile.PocketOutlook;
 using StandIn;
 
@@ -96,15 +97,15 @@ namespace Microsoft.WindowsMobile.Status
         /// <summary>Every line of sms.txt is an unread message.</summary>
         public static int MessagingSmsUnread { get { return PhoneFolder.Lines("sms.txt").Length; } }
 
-        /// <summary>Every message in the mail accounts of mail/ is unread.</summary>
+        /// <summary>Every message in the mail stores is unread.</summary>
         public static int MessagingTotalEmailUnread
         {
             get
             {
                 int unread = 0;
-                foreach (string account in PhoneFolder.MailAccounts())
+                foreach (IMAPIMsgStore store in new MAPI().MesssageStores)
                 {
-                    unread += PhoneFolder.Lines("mail/" + account + ".txt").Length;
+                    unread += store.ReceiveFolder.NumSubItems;
                 }
                 return unread;
             }
