@@ -14,7 +14,7 @@ namespace btWatch.Tests
     public class Watch
     {
         public static readonly string[] SetupCommands = { "AT*SEAM=\"MBW-150\",13", "AT*SEAUDIO=0,0", "AT+CIND=?", "AT+CIND?", "AT+CMER=3,0,0,1", "AT+CCWA=1", "AT+CLIP=1", "AT+GCLIP=1", "AT+CSCS=\"UTF-8\"", "AT*SEMMIR=1", "AT*SEVOL?", "ATE0", "AT+CCLK?" };
-        static readonly List<Socket> open = new List<Socket>();
+        static readonly List<Watch> open = new List<Watch>();
 
         public Socket Link;
         string pending = "";
@@ -37,7 +37,7 @@ namespace btWatch.Tests
                     System.Threading.Thread.Sleep(100);
                 }
             }
-            open.Add(w.Link);
+            open.Add(w);
             w.Link.Send(Encoding.ASCII.GetBytes(address + "\r\n"));
             return w;
         }
@@ -113,21 +113,18 @@ namespace btWatch.Tests
         public static void StopMonitor()
         {
             if (open.Count == 0) return;
-            Socket link = open[open.Count - 1];
-            string reply = "";
+            Watch last = open[open.Count - 1];
             DateTime end = DateTime.Now.AddSeconds(10);
             try
             {
-                link.Send(Encoding.ASCII.GetBytes("AT+CSIL?\r"));
-                byte[] buf = new byte[65536];
-                while (!reply.Contains("+CSIL: 0\r\n\r\nOK\r\n") && DateTime.Now < end)
+                last.Send("AT+CSIL?");
+                string line = "";
+                while (line != "+CSIL: 0" && DateTime.Now < end)
                 {
-                    if (!link.Poll(100000, SelectMode.SelectRead)) continue;
-                    int n = link.Receive(buf);
-                    if (n == 0) break;
-                    reply += Encoding.ASCII.GetString(buf, 0, n);
-                    if (reply.Length > 20) reply = reply.Substring(reply.Length - 20);
+                    line = last.Line((int)Math.Ceiling((end - DateTime.Now).TotalSeconds));
+                    if (line == null) return;
                 }
+                last.Line((int)Math.Ceiling((end - DateTime.Now).TotalSeconds));
             }
             catch (SocketException)
             {
@@ -136,7 +133,7 @@ namespace btWatch.Tests
 
         public static void CloseAll()
         {
-            foreach (Socket link in open) link.Close();
+            foreach (Watch watch in open) watch.Close();
             open.Clear();
         }
     }
