@@ -623,6 +623,7 @@ namespace btWatch
 
                   int i = 0;
 
+                  hangup = false;
 
                   while (SystemState.PhoneIncomingCall && !hangup)
                   {

@@ -52,6 +52,27 @@ namespace btWatch.Tests
         }
 
         [Fact]
+        public void IncomingCallRingsWithTheCallerAfterTheLowerButtonMovedTheMenuOn()
+        {
+            Watch watch;
+            using (Ui ui = BluetoothTests.ConnectedSetup(out watch))
+            {
+                watch.Send("AT*SEMP=5");
+                watch.Until("+GCLIP: 1,");
+                watch.Send("AT+CHUP");
+                // the menu runs the next item, appointments, 3 s after the press
+                watch.Until("+GCLIP: 0,\"" + Hex(ui, "TODAY'S"), 10);
+                watch.Until("OK", 15);
+                Ui.Write("state.txt", Call);
+                List<string> lines = watch.Until("+GCLIP: 2,");
+                Assert.Equal(new List<string> { "+CIEV: 2,1", "RING" }, lines.GetRange(0, 2));
+                Assert.StartsWith("+GCLIP: 0,\"" + Hex(ui, "ALICE"), lines[2]);
+                Ui.Write("state.txt", "PhoneIncomingCall=0\n");
+                watch.Until("+CIEV: 2,0", 8);
+            }
+        }
+
+        [Fact]
         public void Form1IncomingCallRingsWithTheCallerWhileTheCallLasts()
         {
             Watch watch;
