@@ -467,7 +467,6 @@ namespace btWatch
                         output2.Text += "Wrong Device!!!\r\n";
                         output2.Text += "Checking next device.\r\n";
                         listener.Start();
-                        conn = listener.AcceptBluetoothClient();
                     }
                     else
                     {

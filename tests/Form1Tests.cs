@@ -69,6 +69,22 @@ namespace btWatch.Tests
         }
 
         [Fact]
+        public void ListenServesTheStoredWatchThatConnectsAfterAWrongDevice()
+        {
+            Ui.Reset();
+            BluetoothTests.StoreWatch();
+            using (Ui ui = Ui.Start(() => new Form1()))
+            {
+                ui.Click("menuItem4");
+                Watch.Connect("001122334455");
+                // the phone stops listening while it checks the address, then listens again
+                System.Threading.Thread.Sleep(1500);
+                Served(ui);
+                Assert.Contains("Wrong Device!!!", ui.Text("output2"));
+            }
+        }
+
+        [Fact]
         public void AlreadyPairedWatchIsServedAndSendSmsPulsesTheIndicatorTwice()
         {
             using (Ui ui = Discovered())
