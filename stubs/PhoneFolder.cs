@@ -38,7 +38,7 @@ namespace StandIn
             return lines.ToArray();
         }
 
-        /// <summary>A value of state.txt, a file of Name=value lines.</summary>
+        /// <summary>A value of state.txt, a file of Name=value lines; null when its line is left out, as the phone has no value then.</summary>
         public static string State(string name)
         {
             foreach (string line in Lines("state.txt"))
@@ -46,7 +46,7 @@ namespace StandIn
                 int eq = line.IndexOf('=');
                 if (eq > 0 && line.Substring(0, eq).Trim() == name) return line.Substring(eq + 1).Trim();
             }
-            return "";
+            return null;
         }
 
         public static int StateInt(string name)

@@ -90,7 +90,7 @@ namespace Microsoft.WindowsMobile.Status
             get
             {
                 string level = PhoneFolder.State("PowerBatteryStrength");
-                return level == "" ? BatteryLevel.VeryHigh : (BatteryLevel)Enum.Parse(typeof(BatteryLevel), level);
+                return String.IsNullOrEmpty(level) ? BatteryLevel.VeryHigh : (BatteryLevel)Enum.Parse(typeof(BatteryLevel), level);
             }
         }
 

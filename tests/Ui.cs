@@ -70,7 +70,15 @@ namespace btWatch.Tests
                 ui.Form = create();
                 ui.Form.Shown += delegate { shown.Set(); };
                 Application.ThreadException += delegate(object sender, ThreadExceptionEventArgs e) { ui.Error = e.Exception; shown.Set(); };
-                Application.Run(ui.Form);
+                // an exception out of a timer's handler (the phone's state events) ends the loop
+                try
+                {
+                    Application.Run(ui.Form);
+                }
+                catch (Exception e)
+                {
+                    ui.Error = e;
+                }
             });
             ui.Thread.SetApartmentState(ApartmentState.STA);
             ui.Thread.IsBackground = true;
