@@ -179,7 +179,10 @@ namespace btWatch
         private void _incomingCall_Changed(object sender, ChangeEventArgs args)
         {
             string num, name;
-            num = StripChars(SystemState.PhoneIncomingCallerNumber);
+            // No watch has connected yet, so there is no link to ring on.
+            if (!client.Connected) return;
+            // The number is null once a call ends, and for a withheld number.
+            num = StripChars(SystemState.PhoneIncomingCallerNumber ?? "");
             name = SystemState.PhoneIncomingCallerName;
 
             // The +CIEV: 2,1 indicator value marks the call as active before any RING is sent. The

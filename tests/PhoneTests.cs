@@ -83,6 +83,21 @@ namespace btWatch.Tests
                 Assert.Equal(new List<string> { "RING", "+CLIP: \"5550100199\", 129, \"Alice\"" }, watch.Until("+CLIP", 8));
                 Ui.Write("state.txt", "PhoneIncomingCall=0\n");
                 Assert.Equal("+CIEV: 2,0", watch.Until("+CIEV", 8)[0]);
+                // the caller's number is gone once the call ends
+                System.Threading.Thread.Sleep(1000);
+                Assert.Null(ui.Error);
+            }
+        }
+
+        [Fact]
+        public void Form1RingsNothingForACallBeforeAWatchConnects()
+        {
+            Ui.Reset();
+            using (Ui ui = Ui.Start(() => new Form1()))
+            {
+                Ui.Write("state.txt", Call);
+                System.Threading.Thread.Sleep(1000);
+                Assert.Null(ui.Error);
             }
         }
 
