@@ -508,10 +508,10 @@ namespace btWatch
                                 BluetoothEndPoint newep = new BluetoothEndPoint(BluetoothRadio.PrimaryRadio.LocalAddress, spp);
 
                                 int z = 0;
-                                // Exactly 10 reads are answered, with one reply per Receive. If
-                                // the watch sends fewer commands, this loop blocks. If it sends
-                                // more, the rest are left for monitor.
-                                while (z < 10)
+                                // Up to 10 reads are answered, with one reply per Receive. The
+                                // loop ends early once the watch sends nothing for 3 seconds. If
+                                // it sends more, the rest are left for monitor.
+                                while (z < 10 && conn.Client.Poll(3000000, SelectMode.SelectRead))
                                 {
                                     int count = conn.Client.Receive(buf);
                                     output2.Text += (count + " ");

@@ -85,6 +85,22 @@ namespace btWatch.Tests
         }
 
         [Fact]
+        public void ListenServesAWatchThatSendsFewerSetupCommandsOrTwoInOneRead()
+        {
+            Ui.Reset();
+            BluetoothTests.StoreWatch();
+            using (Ui ui = Ui.Start(() => new Form1()))
+            {
+                ui.Click("menuItem4");
+                Watch watch = Watch.Connect();
+                watch.Setup(4);
+                watch.Send("AT+CMER=3,0,0,1\rAT+CCWA=1");
+                watch.Until("RING", 10);
+                ui.WaitFor(() => ((Control)ui.Field("call")).Enabled);
+            }
+        }
+
+        [Fact]
         public void AlreadyPairedWatchIsServedAndSendSmsPulsesTheIndicatorTwice()
         {
             using (Ui ui = Discovered())
