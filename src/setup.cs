@@ -627,8 +627,9 @@ namespace btWatch
 
                   while (SystemState.PhoneIncomingCall && !hangup)
                   {
-                      string num = StripChars(SystemState.PhoneIncomingCallerNumber);
-                      string name = SystemState.PhoneIncomingCallerName;
+                      //null for a withheld number or a caller not in the contacts
+                      string num = StripChars(SystemState.PhoneIncomingCallerNumber ?? "");
+                      string name = SystemState.PhoneIncomingCallerName ?? "";
                       DateTime start = DateTime.Now;
                       if (debug) Welcome.Text += "Incoming call: " + num + " " + name + "\r\n";
                       if (i < rings && (int)HKLM.OpenSubKey("SOFTWARE\\btWatch\\Device").GetValue("EnableVibration") == 1)
@@ -2626,7 +2627,8 @@ namespace btWatch
           {
               //display track info on the watch
               
-              string hexStr = "00" + stringToHexFont(SystemState.MediaPlayerTrackArtist);
+              //null for a track without artist or title
+              string hexStr = "00" + stringToHexFont(SystemState.MediaPlayerTrackArtist ?? "");
               client.Client.Send(StringToByte("\r\n+CIEV: 2,1\r\n"));
               string pad = "";
               for (int i = 0; i < (192 - hexStr.Length); i++)
@@ -2635,7 +2637,7 @@ namespace btWatch
               }
               hexStr += pad;
               hexStr = hexStr.Substring(0, 192);
-              string hexStr2 = "00" + stringToHexFont(SystemState.MediaPlayerTrackTitle);
+              string hexStr2 = "00" + stringToHexFont(SystemState.MediaPlayerTrackTitle ?? "");
               pad = "";
               for (int i = 0; i < (192 - hexStr2.Length); i++)
               {

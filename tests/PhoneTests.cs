@@ -48,6 +48,13 @@ namespace btWatch.Tests
                 watch.Until("+CIEV: 2,0");
                 Assert.Equal("+CIEV: 2,0", watch.Line(8));
                 Assert.Contains("0x73 down\n0x73 up\n", Keys());
+
+                // a withheld number: the phone has neither number nor name
+                Ui.Write("state.txt", "PhoneIncomingCall=1\n");
+                List<string> withheld = watch.Until("+GCLIP: 2,");
+                Assert.Equal("+GCLIP: 0,\"" + new string('0', 192) + "\"", withheld[withheld.Count - 2]);
+                Ui.Write("state.txt", "PhoneIncomingCall=0\n");
+                watch.Until("+CIEV: 2,0", 8);
             }
         }
 
@@ -274,6 +281,11 @@ namespace btWatch.Tests
                 }
                 List<string> off = watch.Until("+GCLIP: 1,");
                 Assert.StartsWith("+GCLIP: 1,\"" + Hex(ui, "DEACTIVATED"), off[off.Count - 1]);
+
+                // a track without its artist
+                Ui.Write("state.txt", "MediaPlayerTrackTitle=Tune\n");
+                Assert.Equal("+GCLIP: 0,\"" + new string('0', 192) + "\"", watch.Next("+GCLIP: 0,"));
+                Assert.StartsWith("+GCLIP: 1,\"" + Hex(ui, "Tune"), watch.Line());
             }
         }
     }
