@@ -355,6 +355,8 @@ namespace btWatch
                 string portname = bluetoothSerialPort.PortName;
                 SerialPort sp = new SerialPort(bluetoothSerialPort.PortName);
                 sp.DataReceived += new SerialDataReceivedEventHandler(sp_DataReceived);
+                sp.Dispose();
+                bluetoothSerialPort.Close();
 
             }
 
@@ -469,6 +471,7 @@ namespace btWatch
                     {
                         output2.Text += "Wrong Device!!!\r\n";
                         output2.Text += "Checking next device.\r\n";
+                        conn.Close();
                         listener.Start();
                     }
                     else
@@ -864,8 +867,8 @@ namespace btWatch
                     {
                         client.Client.Send(StringToByte("\r\nRING\r\n"));
                         if (debug) output2.Text += "RING\r\n";
-                        client.Client.Send(StringToByte("\r\n+CLIP: \"" + "TestCaller" + "\", 129, \"" + "5550100" + "\"\r\n"));
-                        if (debug) output2.Text += "\r\n+CLIP: \"" + "TestCaller" + "\", 129, \"" + "5550100" + "\"\r\n";
+                        client.Client.Send(StringToByte("\r\n+CLIP: \"" + "5550100" + "\", 129, \"" + "TestCaller" + "\"\r\n"));
+                        if (debug) output2.Text += "\r\n+CLIP: \"" + "5550100" + "\", 129, \"" + "TestCaller" + "\"\r\n";
                         d = DateTime.Now;
                         int start = 3600 * (d.Hour) + 60 * (d.Minute) + d.Second;
                         int end = start + 6;

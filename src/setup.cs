@@ -727,6 +727,7 @@ namespace btWatch
 
           OutlookSession emailSession = new OutlookSession();
           em = emailSession.EmailAccounts[0];
+          emailSession.Dispose();
 
           if (connectionEstablished)
           {
@@ -975,6 +976,7 @@ namespace btWatch
                   {
                       Welcome.Text += "Wrong Device!!!" + "\r\n";
                       Welcome.Text += "Checking next device.\r\n";
+                      clit.Close();
                       l.Start();
                   }
                   else
@@ -1021,6 +1023,7 @@ namespace btWatch
                       }
                       if (stopLoop)
                       {
+                          clit.Close();
                           break;
 
                       }

@@ -193,6 +193,11 @@ namespace InTheHand.Net.Sockets
         {
             return new NetworkStream(Client, false);
         }
+
+        public void Close()
+        {
+            Client.Close();
+        }
     }
 
     public class BluetoothListener

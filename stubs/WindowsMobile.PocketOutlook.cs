@@ -19,6 +19,11 @@ namespace Microsoft.WindowsMobile.PocketOutlook
         public TaskFolder Tasks { get { return new TaskFolder(); } }
         public AppointmentFolder Appointments { get { return new AppointmentFolder(); } }
         public EmailAccountCollection EmailAccounts { get { return new EmailAccountCollection(); } }
+
+        /// <summary>The session holds nothing open here: the phone folder is read afresh each time.</summary>
+        public void Dispose()
+        {
+        }
     }
 
     public class Task

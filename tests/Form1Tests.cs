@@ -62,7 +62,7 @@ namespace btWatch.Tests
             using (Ui ui = Listening(out watch))
             {
                 ui.Click("call");
-                Assert.Equal(new List<string> { "+CIEV: 2,1", "RING", "+CLIP: \"TestCaller\", 129, \"5550100\"" }, watch.Until("+CLIP"));
+                Assert.Equal(new List<string> { "+CIEV: 2,1", "RING", "+CLIP: \"5550100\", 129, \"TestCaller\"" }, watch.Until("+CLIP"));
                 watch.Send("AT+CHUP");
                 Assert.Equal(new List<string> { "OK", "+CIEV: 2,0" }, watch.Until("+CIEV: 2,0", 10));
             }
