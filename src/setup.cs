@@ -216,7 +216,7 @@ namespace btWatch
           }
           hexData += pad;
 
-          for (int i = 0; i < hexData.Length - 4; i += 4)
+          for (int i = 0; i <= hexData.Length - 4; i += 4)
           {
               if (dbitHeight > 8) //two 96x8 chars
               {

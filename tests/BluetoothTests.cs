@@ -208,6 +208,20 @@ namespace btWatch.Tests
                 Assert.Equal(4, top.Count);
                 Assert.Equal(4, new HashSet<string>(top).Count);
                 Assert.DoesNotContain(top, l => l == "+GCLIP: 0,\"" + new string('0', 192) + "\"");
+
+                // a 96x16 bitmap drawn only in its last column: both rows end with that column
+                byte[] bmp = new byte[254];
+                bmp[0] = (byte)'B';
+                bmp[1] = (byte)'M';
+                foreach (int[] field in new int[][] { new int[] { 2, 254 }, new int[] { 10, 62 }, new int[] { 14, 40 }, new int[] { 18, 96 }, new int[] { 22, 16 }, new int[] { 26, 1 }, new int[] { 28, 1 }, new int[] { 34, 192 } })
+                {
+                    System.BitConverter.GetBytes(field[1]).CopyTo(bmp, field[0]);
+                }
+                // white as the second colour, then 16 rows of 12 bytes: a 0 bit is a drawn pixel
+                for (int i = 58; i < 254; i++) bmp[i] = (byte)(i == 61 ? 0 : (i - 62) % 12 == 11 ? 0xFE : 0xFF);
+                System.IO.File.WriteAllBytes(System.IO.Path.Combine(System.IO.Path.GetDirectoryName(typeof(setup).Assembly.Location), "edge.bmp"), bmp);
+                System.Reflection.MethodInfo toHex = typeof(setup).GetMethod("bmpToHex", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+                Assert.Equal(new string('0', 190) + "FF" + new string('0', 190) + "FF", ui.On(() => (string)toHex.Invoke(ui.Form, new object[] { "edge.bmp" })));
             }
         }
     }
