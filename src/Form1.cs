@@ -623,9 +623,12 @@ namespace btWatch
             sms.Enabled = true;
             Cursor.Current = System.Windows.Forms.Cursors.Default;
             outofrange = false;
-            // The monitor answers the watch from here on; LookForDisconnect is created but not
-            // started, since it would read the same connection.
+            closethreads = false;
+            // The monitor answers the watch from here on; LookForDisconnect waits for the link to
+            // close, leaving the watch's data to the monitor.
             Thread t = new Thread(new ThreadStart(delegate() { LookForDisconnect(client); }));
+            t.IsBackground = true;
+            t.Start();
             Thread t2 = new Thread(new ThreadStart(monitor));
             t2.IsBackground = true;
             t2.Start();
@@ -634,9 +637,10 @@ namespace btWatch
 
 
         /// <summary>
-        /// Blocks on single-byte reads until the stream reports end of data. It then flags
-        /// outofrange and goes back to the UI thread to wait for the device to reconnect. The
-        /// argument is cast, but client is the connection actually read from.
+        /// Blocks peeking at the next byte, which it leaves for monitor, until the link reports end
+        /// of data. It then flags outofrange, stops monitor and goes back to the UI thread to wait
+        /// for the device to reconnect. The argument is cast, but client is the connection
+        /// actually watched.
         /// </summary>
         private void LookForDisconnect(object connection)
         {
@@ -646,12 +650,13 @@ namespace btWatch
             bool b = peer.CanWrite;
             byte[] buf = new byte[100];
 
-            while (peer.Read(buf, 0,1) > 0)
+            while (p.Receive(buf, 0, 1, SocketFlags.Peek) > 0)
             {
 
             }
             peer.Close();
             outofrange = true;
+            closethreads = true;
             this.Invoke(new ListenForDeviceCallback(ListenForDevice), 1);
             return;
         }

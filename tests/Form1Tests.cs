@@ -69,6 +69,17 @@ namespace btWatch.Tests
         }
 
         [Fact]
+        public void ListenServesTheWatchAgainOnceItsLinkIsLost()
+        {
+            Watch watch;
+            using (Ui ui = Listening(out watch))
+            {
+                watch.Close();
+                Served(ui);
+            }
+        }
+
+        [Fact]
         public void ListenServesTheStoredWatchThatConnectsAfterAWrongDevice()
         {
             Ui.Reset();
