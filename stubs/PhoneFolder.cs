@@ -38,7 +38,7 @@ namespace StandIn
             return lines.ToArray();
         }
 
-        /// <summary>A value of state.txt, a file of Name=value lines; null when its line is left out, as the phone has no value then.</summary>
+        /// <summary>A value of state.txt, a file of Name=value lines; null when its line is left out.</summary>
         public static string State(string name)
         {
             foreach (string line in Lines("state.txt"))
