@@ -292,7 +292,6 @@ namespace btWatch
         private void ConnectDevice(int num)
         {
             int i = num - 1;
-            Guid da14sap = new Guid("{00001101-0000-1000-8000-00805f9b34fb}");
 
             Cursor.Current = System.Windows.Forms.Cursors.WaitCursor;
 
@@ -377,7 +376,7 @@ namespace btWatch
             if (debug) output2.Text += str + " " + str3 + "\r\n";
             if (debug) output2.Text += "\r\nAdd NAP: " + ba.ToString() + " Add SAP: " + ra.Sap.ToString() + "\r\n";
 
-            BluetoothEndPoint ourEndPt = new BluetoothEndPoint(devices[i].DeviceAddress, da14sap);
+            BluetoothEndPoint ourEndPt = new BluetoothEndPoint(devices[i].DeviceAddress, spp);
 
             BluetoothClient cli = new BluetoothClient();
             cli.SetPin(ba, "0000");
@@ -391,17 +390,16 @@ namespace btWatch
         }
 
         /// <summary>
-        /// num is 1-based. Creates a serial-port client to the device on the service GUID
-        /// 00001101-0000-1000-8000-00805f9b34fb.
+        /// num is 1-based. Creates a serial-port client to the device on the serial-port service
+        /// (spp).
         /// </summary>
         private BluetoothSerialPort OpenSerialPort(int num)
         {
             int i = num - 1;
-            Guid da14sap = new Guid("{00001101-0000-1000-8000-00805f9b34fb}");
 
-            BluetoothSerialPort server = BluetoothSerialPort.CreateServer(da14sap);
+            BluetoothSerialPort server = BluetoothSerialPort.CreateServer(spp);
 
-            BluetoothEndPoint ourEndPt = new BluetoothEndPoint(devices[i].DeviceAddress, da14sap);
+            BluetoothEndPoint ourEndPt = new BluetoothEndPoint(devices[i].DeviceAddress, spp);
 
             server.Close();
             BluetoothSerialPort bluetoothSerialPort = BluetoothSerialPort.CreateClient(ourEndPt);
