@@ -207,15 +207,15 @@ namespace btWatch
                 // 52211, so there is one RING about every 6 seconds.
                 int start = 3600 * (d.Hour) + 60 * (d.Minute) + d.Second;
                 int end = start + 6;
-                int b = start;
+                int cur = start;
 
-                while (b < end)
+                while (cur < end)
                 {
                     d = DateTime.Now;
-                    b = 3600 * (d.Hour) + 60 * (d.Minute) + d.Second;
-                    // The clock passed midnight, so b restarted near 0. Without this break, the
+                    cur = 3600 * (d.Hour) + 60 * (d.Minute) + d.Second;
+                    // The clock passed midnight, so cur restarted near 0. Without this break, the
                     // wait could last almost a full day.
-                    if (b < start)
+                    if (cur < start)
                     {
                         if (debug) output2.Text += "break\r\n";
                         break;
@@ -351,7 +351,6 @@ namespace btWatch
                 output2.Text += "Already Paired! \r\n";
                 ListenForDevice(num);
                 BluetoothSerialPort bluetoothSerialPort = OpenSerialPort(num);
-                string portname = bluetoothSerialPort.PortName;
                 SerialPort sp = new SerialPort(bluetoothSerialPort.PortName);
                 sp.DataReceived += new SerialDataReceivedEventHandler(sp_DataReceived);
                 sp.Dispose();
@@ -645,7 +644,6 @@ namespace btWatch
             BluetoothClient conn = (BluetoothClient)connection;
             NetworkStream peer = client.GetStream();
             Socket p = client.Client;
-            bool b = peer.CanWrite;
             byte[] buf = new byte[100];
 
             while (p.Receive(buf, 0, 1, SocketFlags.Peek) > 0)
@@ -670,13 +668,13 @@ namespace btWatch
             DateTime d = DateTime.Now;
             int start = 3600 * (d.Hour) + 60 * (d.Minute) + d.Second;
             int end = start + (int)seconds;
-            int b = start;
+            int cur = start;
 
-            while (b < end)
+            while (cur < end)
             {
                 d = DateTime.Now;
-                b = 3600 * (d.Hour) + 60 * (d.Minute) + d.Second;
-                if (b < start)
+                cur = 3600 * (d.Hour) + 60 * (d.Minute) + d.Second;
+                if (cur < start)
                 {
                     if (debug) output2.Text += "break\r\n";
                     break;
@@ -875,14 +873,14 @@ namespace btWatch
                         d = DateTime.Now;
                         int start = 3600 * (d.Hour) + 60 * (d.Minute) + d.Second;
                         int end = start + 6;
-                        int b = start;
+                        int cur = start;
 
                         // The monitor sets hangup when the watch sends AT+CHUP during this wait.
-                        while (b < end && !hangup)
+                        while (cur < end && !hangup)
                         {
                             d = DateTime.Now;
-                            b = 3600 * (d.Hour) + 60 * (d.Minute) + d.Second;
-                            if (b < start)
+                            cur = 3600 * (d.Hour) + 60 * (d.Minute) + d.Second;
+                            if (cur < start)
                             {
                                 if (debug) output2.Text += "break\r\n";
                                 break;
@@ -916,12 +914,12 @@ namespace btWatch
                 DateTime d = DateTime.Now;
                 int start = 3600 * (d.Hour) + 60 * (d.Minute) + d.Second;
                 int end = start + 6;
-                int b = start;
-                while(b<end)
+                int cur = start;
+                while(cur<end)
                 {
                     d = DateTime.Now;
-                    b = 3600 * (d.Hour) + 60 * (d.Minute) + d.Second;
-                    if (b < start)
+                    cur = 3600 * (d.Hour) + 60 * (d.Minute) + d.Second;
+                    if (cur < start)
                     {
                         if (debug) output2.Text += "break\r\n";
                         break;
