@@ -22,7 +22,7 @@ namespace btWatch
         public bool debug = false;
         public BluetoothClient client = new BluetoothClient();
         SystemState _incomingCall = new SystemState(SystemProperty.PhoneIncomingCallerNumber);
-        Guid hfp = BluetoothService.DialupNetworking;
+        Guid dun = BluetoothService.DialupNetworking;
         Guid spp = BluetoothService.SerialPort;
         public BluetoothDeviceInfo[] devices;
         public bool outofrange = false;
