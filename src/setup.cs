@@ -956,13 +956,13 @@ namespace btWatch
               {
                   if (debug) Welcome.Text += "pending...";
               }
-              BluetoothClient clit = l.AcceptBluetoothClient(); //this blocks
+              BluetoothClient conn = l.AcceptBluetoothClient(); //this blocks
 
-              NetworkStream ns = clit.GetStream();
+              NetworkStream ns = conn.GetStream();
 
               byte[] array = new byte[100];
 
-              if (!clit.Connected)
+              if (!conn.Connected)
               {
                   if (debug) Welcome.Text += "Sucessfully Connected!!" + "\r\n";
               }
@@ -970,13 +970,13 @@ namespace btWatch
               {
                   if (debug) Welcome.Text += "Already Connected!!" + "\r\n";
                   l.Stop();
-                  BluetoothEndPoint ep = (BluetoothEndPoint)clit.Client.RemoteEndPoint;
+                  BluetoothEndPoint ep = (BluetoothEndPoint)conn.Client.RemoteEndPoint;
                   if (debug) Welcome.Text += "client: " + ep.Address.ToString() + "\r\n";
                   if (ep.Address.ToString() != HKLM.OpenSubKey("SOFTWARE\\btWatch\\Device").GetValue("Address", " ").ToString())
                   {
                       Welcome.Text += "Wrong Device!!!" + "\r\n";
                       Welcome.Text += "Checking next device.\r\n";
-                      clit.Close();
+                      conn.Close();
                       l.Start();
                   }
                   else
@@ -1006,7 +1006,7 @@ namespace btWatch
                       int count = 0;
                       DateTime end = startWait.AddSeconds(30);
                       bool stopLoop = false;
-                      while (clit.Client.Available == 0)
+                      while (conn.Client.Available == 0)
                       {
 
                           if (DateTime.Now > end)
@@ -1023,7 +1023,7 @@ namespace btWatch
                       }
                       if (stopLoop)
                       {
-                          clit.Close();
+                          conn.Close();
                           break;
 
                       }
@@ -1034,7 +1034,7 @@ namespace btWatch
 
                       while (DateTime.Now < endWait)
                       {
-                          if (clit.Client.Available > 0)
+                          if (conn.Client.Available > 0)
                           {
                               dt = DateTime.Now;
 
@@ -1055,82 +1055,82 @@ namespace btWatch
                               }
                               //read incoming data
 
-                              int len = clit.Client.Receive(array);
+                              int len = conn.Client.Receive(array);
                               if (debug) Welcome.Text += ByteToString(array);
                               if (debug) Welcome.Text += "\r\n";
                               switch (ByteToString(array))
                               {
-                                  case "AT*SEAM=\"MBW-100\",13": clit.Client.Send(StringToByte("\r\nOK\r\n"));
+                                  case "AT*SEAM=\"MBW-100\",13": conn.Client.Send(StringToByte("\r\nOK\r\n"));
                                       if (debug) Welcome.Text += "  OK\r\n";
                                       break;
-                                  case "AT*SEAM=\"MBW-150\",13": clit.Client.Send(StringToByte("\r\nOK\r\n"));
+                                  case "AT*SEAM=\"MBW-150\",13": conn.Client.Send(StringToByte("\r\nOK\r\n"));
                                       if (debug) Welcome.Text += "  OK\r\n";
                                       break;
-                                  case "AT*SEAUDIO=0,0": clit.Client.Send(StringToByte("\r\nOK\r\n"));
+                                  case "AT*SEAUDIO=0,0": conn.Client.Send(StringToByte("\r\nOK\r\n"));
                                       if (debug) Welcome.Text += "  OK\r\n";
                                       break;
-                                  case "AT+CIND=?": clit.Client.Send(StringToByte("\r\n+CIND: (\"message\",(0-1)), (\"callsetup\",(0-3)), (\"call\",(0-1))" + "\r\n"));
+                                  case "AT+CIND=?": conn.Client.Send(StringToByte("\r\n+CIND: (\"message\",(0-1)), (\"callsetup\",(0-3)), (\"call\",(0-1))" + "\r\n"));
                                       if (debug) Welcome.Text += "  +CIND: (\"message\",(0-1)), (\"call\",(0-1)), (\"callsetup\",(0-3))\r\n";
-                                      clit.Client.Send(StringToByte("\r\nOK\r\n"));
+                                      conn.Client.Send(StringToByte("\r\nOK\r\n"));
                                       if (debug) Welcome.Text += "  OK\r\n";
                                       break;
-                                  case "AT+CIND?": clit.Client.Send(StringToByte("\r\n+CIND: 0,0,0\r\n"));
+                                  case "AT+CIND?": conn.Client.Send(StringToByte("\r\n+CIND: 0,0,0\r\n"));
                                       if (debug) Welcome.Text += "  +CIND: 0,0\r\n";
-                                      clit.Client.Send(StringToByte("\r\nOK\r\n"));
+                                      conn.Client.Send(StringToByte("\r\nOK\r\n"));
                                       if (debug) Welcome.Text += "  OK\r\n";
                                       break;
-                                  case "AT+CMER=3,0,0,1": clit.Client.Send(StringToByte("\r\nOK\r\n"));
+                                  case "AT+CMER=3,0,0,1": conn.Client.Send(StringToByte("\r\nOK\r\n"));
                                       if (debug) Welcome.Text += "  OK\r\n";
                                       break;
-                                  case "AT+CCWA=1": clit.Client.Send(StringToByte("\r\nOK\r\n"));
+                                  case "AT+CCWA=1": conn.Client.Send(StringToByte("\r\nOK\r\n"));
                                       if (debug) Welcome.Text += "  OK\r\n";
                                       break;
-                                  case "AT+CLIP=1": clit.Client.Send(StringToByte("\r\nOK\r\n"));
+                                  case "AT+CLIP=1": conn.Client.Send(StringToByte("\r\nOK\r\n"));
                                       if (debug) Welcome.Text += "  OK\r\n";
                                       break;
-                                  case "AT+GCLIP=1": clit.Client.Send(StringToByte("\r\nOK\r\n"));
+                                  case "AT+GCLIP=1": conn.Client.Send(StringToByte("\r\nOK\r\n"));
                                       if (debug) Welcome.Text += "  OK\r\n";
                                       break;
-                                  case "AT+CSCS=\"UTF-8\"": clit.Client.Send(StringToByte("\r\nOK\r\n"));
+                                  case "AT+CSCS=\"UTF-8\"": conn.Client.Send(StringToByte("\r\nOK\r\n"));
                                       if (debug) Welcome.Text += "  OK\r\n";
                                       break;
-                                  case "AT*SEMMIR=1": clit.Client.Send(StringToByte("\r\nOK\r\n"));
+                                  case "AT*SEMMIR=1": conn.Client.Send(StringToByte("\r\nOK\r\n"));
                                       if (debug) Welcome.Text += "  OK\r\n";
                                       break;
-                                  case "AT*SEMMIR=2": clit.Client.Send(StringToByte("\r\nOK\r\n"));
+                                  case "AT*SEMMIR=2": conn.Client.Send(StringToByte("\r\nOK\r\n"));
                                       if (debug) Welcome.Text += "  OK\r\n";
                                       break;
-                                  case "AT*SEVOL?": clit.Client.Send(StringToByte("\r\n*SEVOL:1,8\r\n"));
-                                      clit.Client.Send(StringToByte("\r\n*SEVOL:2,8\r\n"));
-                                      clit.Client.Send(StringToByte("\r\n*SEVOL:3,15\r\n"));
+                                  case "AT*SEVOL?": conn.Client.Send(StringToByte("\r\n*SEVOL:1,8\r\n"));
+                                      conn.Client.Send(StringToByte("\r\n*SEVOL:2,8\r\n"));
+                                      conn.Client.Send(StringToByte("\r\n*SEVOL:3,15\r\n"));
                                       if (debug) Welcome.Text += "  SEVOL:1,8\r\n";
                                       if (debug) Welcome.Text += "  SEVOL:2,8\r\n";
                                       if (debug) Welcome.Text += "  SEVOL:3,15\r\n";
-                                      clit.Client.Send(StringToByte("\r\nOK\r\n"));
+                                      conn.Client.Send(StringToByte("\r\nOK\r\n"));
                                       if (debug) Welcome.Text += "  OK\r\n";
                                       break;
-                                  case "ATE0": clit.Client.Send(StringToByte("\r\nOK\r\n"));
+                                  case "ATE0": conn.Client.Send(StringToByte("\r\nOK\r\n"));
                                       if (debug) Welcome.Text += "  OK\r\n";
                                       break;
-                                  case "AT*SEMP=1": clit.Client.Send(StringToByte("\r\nOK\r\n"));
+                                  case "AT*SEMP=1": conn.Client.Send(StringToByte("\r\nOK\r\n"));
                                       if (debug) Welcome.Text += "  OK\r\n";
                                       break;
-                                  case "AT*SEMP=2": clit.Client.Send(StringToByte("\r\nOK\r\n"));
+                                  case "AT*SEMP=2": conn.Client.Send(StringToByte("\r\nOK\r\n"));
                                       if (debug) Welcome.Text += "  OK\r\n";
                                       break;
-                                  case "AT*SEMP=5": clit.Client.Send(StringToByte("\r\nOK\r\n"));
+                                  case "AT*SEMP=5": conn.Client.Send(StringToByte("\r\nOK\r\n"));
                                       if (debug) Welcome.Text += "  OK\r\n";
                                       break;
-                                  case "AT+CHUP": clit.Client.Send(StringToByte("\r\nOK\r\n"));
+                                  case "AT+CHUP": conn.Client.Send(StringToByte("\r\nOK\r\n"));
                                       if (debug) Welcome.Text += "  OK\r\n";
                                       break;
-                                  case "AT+CCLK?": clit.Client.Send(StringToByte("\r\n" + strTime));
+                                  case "AT+CCLK?": conn.Client.Send(StringToByte("\r\n" + strTime));
                                       if (debug) Welcome.Text += "  " + strTime;
-                                      clit.Client.Send(StringToByte("\r\nOK\r\n"));
+                                      conn.Client.Send(StringToByte("\r\nOK\r\n"));
                                       if (debug) Welcome.Text += "  OK\r\n";
 
                                       break;
-                                  default: clit.Client.Send(StringToByte("\r\nOK\r\n"));
+                                  default: conn.Client.Send(StringToByte("\r\nOK\r\n"));
                                       if (debug) Welcome.Text += "  OK\r\n";
                                       break;
 
@@ -1143,15 +1143,15 @@ namespace btWatch
                       dt = DateTime.Now;
                       strTime = "+CCLK=\"" + dt.Year + "/" + dt.Month + "/" + dt.Day + "," +
                                   dt.Hour + ":" + dt.Minute + ":" + dt.Second + "\"\r\n";
-                      clit.Client.Send(StringToByte("\r\n" + strTime));
+                      conn.Client.Send(StringToByte("\r\n" + strTime));
                       Welcome.Text += "Setting time and date on watch\r\n";
                       if (debug) Welcome.Text += "  " + strTime;
-                      clit.Client.Send(StringToByte("\r\nOK\r\n"));
+                      conn.Client.Send(StringToByte("\r\nOK\r\n"));
                       if (debug) Welcome.Text += "  OK\r\n";
 
-                      client = clit;
+                      client = conn;
 
-                      clit.Client.Send(StringToByte("\r\nRING\r\n"));
+                      conn.Client.Send(StringToByte("\r\nRING\r\n"));
                       if (debug) Welcome.Text += "RING\r\n";
 
                       animation();
