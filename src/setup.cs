@@ -665,8 +665,8 @@ namespace btWatch
                           start = DateTime.Now;
                           if (hangup)
                           {
-                              keybd_event((byte)0x73, 0, 0, 0);
-                              keybd_event((byte)0x73, 0, 0x0002, 0);
+                              keybd_event(0x73, 0, 0, 0);
+                              keybd_event(0x73, 0, 0x0002, 0);
                               break;
                           }
 
@@ -763,7 +763,7 @@ namespace btWatch
                       {
                           IMAPIFolder receiveFolder = messsageStores[nAcc].ReceiveFolder;
                           IMAPIMessage message1 = receiveFolder.GetNextMessages((int)receiveFolder.NumSubItems)[(int)receiveFolder.NumSubItems - 1];
-                          System.Threading.Thread.Sleep(300);
+                          Thread.Sleep(300);
                           string senderName = "";
                           senderName = message1.Sender.Name;
                           string subject = "";
@@ -904,10 +904,8 @@ namespace btWatch
           byte[] array = new byte[(str.ToCharArray().Length)];
 
           int i = 0;
-          char c;
-          foreach (char h in str.ToCharArray())
+          foreach (char c in str.ToCharArray())
           {
-              c =  (char) h;
               array[i] = (byte)c;
               i++;
           }
@@ -988,10 +986,8 @@ namespace btWatch
 
                       byte[] bytes = new byte[str.ToCharArray().Length];
                       int i = 0;
-                      char c;
-                      foreach (char h in str.ToCharArray())
+                      foreach (char c in str.ToCharArray())
                       {
-                          c = (char)h;
                           bytes[i] = (byte)c;
                           i++;
                       }
@@ -1046,10 +1042,8 @@ namespace btWatch
 
                               byte[] data = new byte[strTime.ToCharArray().Length];
                               int j = 0;
-                              char ch;
-                              foreach (char he in strTime.ToCharArray())
+                              foreach (char ch in strTime.ToCharArray())
                               {
-                                  ch = (char)he;
                                   data[j] = (byte)ch;
                                   j++;
                               }
@@ -1238,7 +1232,7 @@ namespace btWatch
       {
           hideUI();
 
-          SetupTitle.Text = "Add New Device:"; ;
+          SetupTitle.Text = "Add New Device:";
           SetupTitle.Visible = true;
           BtDevs.Visible = true;
           BtDevs.SelectedIndex = 0;
@@ -1267,7 +1261,7 @@ namespace btWatch
       {
           hideUI();
 
-          SetupTitle.Text = "Configure Device Options:"; ;
+          SetupTitle.Text = "Configure Device Options:";
           SetupTitle.Visible = true;
           OptionCID.Visible = true;
           OptionEmail.Visible = true;
@@ -1715,8 +1709,7 @@ namespace btWatch
           client.Client.Send(StringToByte("\r\n+CIEV: 2,1\r\n"));
           if (debug) Welcome.Text += "+CIEV: 2,1\r\n";
           char[] line = new char[11];
-          char[] tmp2 = new char[sent.ToCharArray().Length];
-          tmp2 = sent.ToCharArray();
+          char[] tmp2 = sent.ToCharArray();
           int i = 0;
           int ct = 0;
           for (i = 0; i < 11; i++)
@@ -1777,7 +1770,7 @@ namespace btWatch
                   }
                   else
                   {
-                      line[i] = " ".ToCharArray()[0];
+                      line[i] = ' ';
                   }
                   ct++;
               }
@@ -2230,7 +2223,7 @@ namespace btWatch
               int len = ns.Read(data, 0, 1);
               if (len > 0)
               {
-                  if (data[0] != ("\0").ToCharArray()[0])
+                  if (data[0] != '\0')
                   {
                       cmdBuf += ByteToString(data);
                   }
@@ -2496,8 +2489,8 @@ namespace btWatch
                             }
                             else
                             {
-                                keybd_event((byte)0x73, 0, 0, 0);
-                                keybd_event((byte)0x73, 0, 0x0002, 0);
+                                keybd_event(0x73, 0, 0, 0);
+                                keybd_event(0x73, 0, 0x0002, 0);
 
                                 client.Client.Send(StringToByte("\r\n+CIEV: 2,0\r\n"));
                                 if (debug) this.Invoke(new ThreadStart(delegate() {
@@ -2608,15 +2601,15 @@ namespace btWatch
 
       private void pausePlay()
       {
-          keybd_event((byte)0x0D, 0, 0, 0);
-          keybd_event((byte)0x0D, 0, 0x0002, 0);
+          keybd_event(0x0D, 0, 0, 0);
+          keybd_event(0x0D, 0, 0x0002, 0);
           displayTrackInfo();
       }
 
       private void nextTrack()
       {
-          keybd_event((byte)0x27, 0, 0, 0);
-          keybd_event((byte)0x27, 0, 0x0002, 0);
+          keybd_event(0x27, 0, 0, 0);
+          keybd_event(0x27, 0, 0x0002, 0);
       }
 
       private void WMPtrack_Changed(object sender, ChangeEventArgs args)
@@ -2762,8 +2755,7 @@ namespace btWatch
           int i = 0;
           foreach (string file in filePaths)
           {
-              string tmpFile = file;
-              string fileEx = Path.GetFileName(tmpFile);
+              string fileEx = Path.GetFileName(file);
               string fileName = fileEx.Substring(0, fileEx.IndexOf('.'));
               string img = "";
               switch (fileName)
