@@ -431,7 +431,6 @@ namespace btWatch
         /// </summary>
         private void ListenForDevice(int num)
         {
-            int i = num - 1;
             Cursor.Current = System.Windows.Forms.Cursors.WaitCursor;
 
             bool connected = false;
@@ -476,7 +475,6 @@ namespace btWatch
                         connected = true;
                                 DateTime d;
                                 d = DateTime.Now;
-                                StringBuilder sb = new StringBuilder();
                                 string ok = "ok\r\n";
                                 byte[] okbuf = new byte[ok.ToCharArray().Length];
                                 int k = 0;

@@ -146,8 +146,6 @@ namespace btWatch
           }
           fs.Read(buf, 0, doffbits - 38);
 
-          byte[] iData = new byte[dbitEnd];
-
           byte[] temp = new byte[dbitEnd];
 
           char[,] bmp = new char[dbitWidth, dbitHeight];
@@ -980,7 +978,6 @@ namespace btWatch
                   else
                   {
                       loop = true;
-                      StringBuilder buf = new StringBuilder();
                       string str = "ok\r\n";
                       //convert string to bytes
 
@@ -1902,8 +1899,6 @@ namespace btWatch
                   bestHpad = 4 * (num / 32);
               }
               fs.Read(buf, 0, doffbits - 38);
-
-              byte[] iData = new byte[dbitEnd];
 
               byte[] temp = new byte[dbitEnd];
 
